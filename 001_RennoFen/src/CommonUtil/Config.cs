@@ -4,7 +4,6 @@ using System.Xml;
 using System.Web;
 using System.Configuration;
 using System.Xml.XPath;
-using CommonUtil.Tools;
 namespace CommonUtil
 {
 	/// <summary>
