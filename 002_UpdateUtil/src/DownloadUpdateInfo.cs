@@ -96,6 +96,7 @@ namespace UpdateUtil
                             }
 
 							needUpdate = updateFileList.NeedUpdate;
+							mustUpdate = updateFileList.MustUpdate;
 
                         }
                         catch (Exception e)

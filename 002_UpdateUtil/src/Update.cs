@@ -179,7 +179,7 @@ namespace UpdateUtil
 
 		#region private string GetStoredFileFullName(...)
 		/// <summary>
-		/// 获取UpdateData/Temp目录下要使用的文件名，仅提供给“更新指定的升级文件信息”这一动作使用
+		/// 获取UpdateData/temp目录下要使用的文件名，仅提供给“更新指定的升级文件信息”这一动作使用
 		/// </summary>
 		/// <param name="updateFile"></param>
 		/// <returns></returns>
@@ -191,9 +191,9 @@ namespace UpdateUtil
 				fullName = UpdateConfig.StartPath;
 
 				if (fullName.EndsWith("\\"))
-					fullName = fullName + "Temp\\" + updateFile.UuidName;
+					fullName = fullName + "temp\\" + updateFile.UuidName;
 				else
-					fullName = fullName + "\\Temp\\" + updateFile.UuidName;
+					fullName = fullName + "\\temp\\" + updateFile.UuidName;
 			}
 			return fullName;
 		}
@@ -201,7 +201,7 @@ namespace UpdateUtil
 
 		#region private string GetStoredFolderName()
 		/// <summary>
-		/// 获取UpdateData/Temp目录，仅提供给“下载升级文件信息”这一动作使用
+		/// 获取UpdateData/temp目录，仅提供给“下载升级文件信息”这一动作使用
 		/// </summary>
 		/// <returns></returns>
 		private string GetStoredFolderName()
@@ -209,9 +209,9 @@ namespace UpdateUtil
 			string dir = UpdateConfig.StartPath;
 
 			if (dir.EndsWith("\\"))
-				dir += "Temp\\";
+				dir += "temp\\";
 			else
-				dir += "\\Temp\\";
+				dir += "\\temp\\";
 
 			return dir;
 		}
