@@ -35,6 +35,9 @@ namespace RennoFen.GMTool.CommonUtil
                     instance = new AcItemList();
                     instance.Dock = DockStyle.Fill;
                     AcItemList.Instance.BorderStyle = BorderStyle.FixedSingle;
+                    // ItemInfo adds the namestring column to the shared item table when first used, and
+                    // the copy below needs that column.
+                    ItemInfo itemInfo = ItemInfo.Instance;
                     // Works on a copy, so the added "text" column does not change the shared item
                     // table.
                     instance.dt = RennoFen.GMTool.BaseData.CommonData.Instance.DtDefaultItemInfo.Copy();

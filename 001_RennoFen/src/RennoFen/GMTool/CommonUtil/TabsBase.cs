@@ -2,8 +2,6 @@ using System;
 using System.Windows.Forms;
 using System.ComponentModel;
 using System.Drawing;
-using RennoFen.GMTool.Common;
-using RennoFen.GMTool.HttpClientWrapper;
 using RennoFen.GMTool.Window;
 using RennoFen.GMTool.TransferData;
 
