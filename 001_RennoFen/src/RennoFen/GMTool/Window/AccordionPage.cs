@@ -8,8 +8,8 @@ namespace RennoFen.GMTool.Window
     public class AccordionPage : Panel
     {
         internal const int TitleHeight = 22;
-        internal Button TitleBar = new Button();
-        private Panel body = new Panel();
+        internal readonly Button TitleBar = new Button();
+        private readonly Panel body = new Panel();
 
         /// <param name="content">a control the page starts with, or null</param>
         public AccordionPage(Control content)
