@@ -58,8 +58,9 @@ namespace CommonFunction.Tests
         public void LengthsCountBytes()
         {
             Assert.Equal(2, Util.GetStrLength("ab"));
-            Assert.True(Util.GetStrLength("中") > 1);
+            Assert.Equal(7, Util.GetStrLength("abc中文"));
             Assert.Equal("abc", Util.GetStrEncoding("abcdef", 3));
+            Assert.Equal("abc中", Util.GetStrEncoding("abc中文", 5));
             Assert.Equal("ab", Util.GetStrEncoding("ab", 5));
             Assert.Equal("abcdef", Util.GetStrEncoding("abcdef", 0));
         }

@@ -50,7 +50,7 @@ namespace Microsoft.ZJVNET.CommonFunction.CommonUtil
         //中文字符看作2位，字母和数字看作1位
         public static int GetStrLength(string str)
         {
-            System.Text.Encoding encoding = System.Text.Encoding.Default;
+            System.Text.Encoding encoding = System.Text.Encoding.GetEncoding(936);
             byte[] srcBytesArray = encoding.GetBytes(str);
             return srcBytesArray.Length;
         }
@@ -58,7 +58,7 @@ namespace Microsoft.ZJVNET.CommonFunction.CommonUtil
         public static string GetStrEncoding(string str, int len)
         {
 
-            System.Text.Encoding encoding = System.Text.Encoding.Default;
+            System.Text.Encoding encoding = System.Text.Encoding.GetEncoding(936);
             byte[] srcBytesArray = encoding.GetBytes(str);
 
             if (srcBytesArray.Length > len && len > 0)
