@@ -6,7 +6,7 @@
     <asp:CheckBoxList ID="dbs" runat="server" RepeatDirection="Horizontal" />
     <asp:TextBox ID="q" runat="server" />
     <asp:Button ID="search" runat="server" Text="Search" />
-    <asp:Literal ID="result" runat="server" />
+    <asp:Literal ID="result" runat="server" EnableViewState="false" />
   </form>
 </body>
 </html>
