@@ -3,7 +3,7 @@
 //   <folder>/<productCode>/version.xml   <version latest="1.01" mustUpdate="false" desc="...">
 //                                            <file name="A.dll" path="" needReg="0"/> ...</version>
 //   <folder>/<productCode>/files/<path><name>   the files of that version
-// http://127.0.0.1:<port>/list?productCode=&curVersion=&seq=   the update file list
+// http://127.0.0.1:<port>/list?productCode=&curVersion=&seq=   the update file list, on one line
 // http://127.0.0.1:<port>/file?productCode=&uuidName=           one file, base64 on one line
 using System;
 using System.Collections.Generic;
@@ -98,18 +98,18 @@ namespace UpdateServer
             {
                 bool needUpdate = IsOlder(curVersion, latest);
                 StringBuilder list = new StringBuilder();
-                list.Append("<?xml version=\"1.0\" encoding=\"utf-8\" ?>\n");
-                list.AppendFormat("<updatefilelist version=\"{0}\">\n", Escape(latest));
-                list.AppendFormat("<needUpdate>{0}</needUpdate>\n", needUpdate ? "true" : "false");
-                list.AppendFormat("<mustUpdate>{0}</mustUpdate>\n", root.GetAttribute("mustUpdate") == "true" ? "true" : "false");
-                list.AppendFormat("<latestVer>{0}</latestVer>\n", Escape(latest));
-                list.AppendFormat("<latestVersionDesc>{0}</latestVersionDesc>\n", Escape(root.GetAttribute("desc")));
+                list.Append("<?xml version=\"1.0\" encoding=\"utf-8\" ?>");
+                list.AppendFormat("<updatefilelist version=\"{0}\">", Escape(latest));
+                list.AppendFormat("<needUpdate>{0}</needUpdate>", needUpdate ? "true" : "false");
+                list.AppendFormat("<mustUpdate>{0}</mustUpdate>", root.GetAttribute("mustUpdate") == "true" ? "true" : "false");
+                list.AppendFormat("<latestVer>{0}</latestVer>", Escape(latest));
+                list.AppendFormat("<latestVersionDesc>{0}</latestVersionDesc>", Escape(root.GetAttribute("desc")));
                 if (needUpdate)
                 {
                     foreach (KeyValuePair<string, XmlElement> item in Files(root, latest))
                     {
                         byte[] data = File.ReadAllBytes(FilePath(productDir, item.Value));
-                        list.AppendFormat("<item id=\"{0}\" name=\"{1}\" uuidName=\"{2}\" path=\"{3}\" version=\"{4}\" size=\"{5}\" md5=\"{6}\" needReg=\"{7}\"/>\n",
+                        list.AppendFormat("<item id=\"{0}\" name=\"{1}\" uuidName=\"{2}\" path=\"{3}\" version=\"{4}\" size=\"{5}\" md5=\"{6}\" needReg=\"{7}\"/>",
                             item.Value.GetAttribute("id"), Escape(item.Value.GetAttribute("name")), Escape(item.Key),
                             Escape(item.Value.GetAttribute("path")), Escape(latest), data.Length, Md5(data),
                             item.Value.GetAttribute("needReg") == "1" ? "1" : "0");
