@@ -36,6 +36,10 @@ namespace GMTool.Tests
             Assert.Equal(2, Util.Instance.CashItemImages.Count);
             Assert.Equal(ColorTranslator.FromHtml("#F0F0F0").ToArgb(), form.BgColor.ToArgb());
             Assert.Equal(6, form.ArcSize);
+            // The content leaves the border and some of the background uncovered.
+            Rectangle inside = Rectangle.Inflate(form.ClientRectangle, -form.BorderWidth - 1, -form.BorderWidth - 1);
+            foreach (Control c in form.Controls)
+                Assert.True(inside.Contains(c.Bounds), c.Name);
 
             AcItemList list = All<AcItemList>(form).Single();
             Assert.IsAssignableFrom<TabsBase>(list.Parent);

@@ -44,6 +44,8 @@ namespace RennoFen.GMTool
         protected override void setUI()
         {
             setBasicUI(Util.Instance.GetChild(UIConfig.Instance.Root, this.Name));
+            // A margin inside the border and its round corners, so the form's background and border show.
+            this.Padding = new Padding(2 * this.BorderWidth + this.ArcSize / 2);
         }
 
         public void StartProgressBar(int minimum, int Maximum)
