@@ -112,7 +112,13 @@ namespace GMTool.Tests
             using (Form form = new Form())
             {
                 RecordingTab tab = new RecordingTab();
+                // Mono raises Load from inside the window's creation, before InvokeRequired can answer
+                // true; a handle made while the tab is hidden keeps that race of Mono's out of the test.
+                tab.Visible = false;
                 form.Controls.Add(tab);
+                Assert.NotEqual(IntPtr.Zero, tab.Handle);
+                Assert.Null(tab.PreLoadThread);
+                tab.Visible = true;
                 form.Show();
                 GmTool.PumpUntil(() => tab.PreLoadThread != null);
                 Assert.Same(Thread.CurrentThread, tab.PreLoadThread);
