@@ -36,6 +36,7 @@ namespace GMTool.Tests
             Assert.Equal(new[] { JobType.파이터, JobType.러너, JobType.대장장이, JobType.메이지_2, JobType.마왕 },
                 classes.GetJobGroup(JobType.메이지_2).Select(j => j.Type).ToArray());
             Assert.Equal(classes.GetJobGroup(JobType.파이터).Select(j => j.Type).ToArray(), classes.GetJobGroup(JobType.러너).Select(j => j.Type).ToArray());
+            Assert.Equal(JobType.가디언, classes.GetJobGroup(JobType.배찌_2)[0].Type);
             DataTable jobs = classes.GetJobList();
             Assert.Equal(27, jobs.Rows.Count);
             Assert.Equal("로랑시아", jobs.Rows[26]["text"]);
@@ -214,20 +215,36 @@ namespace GMTool.Tests
             Assert.Equal(directory, Directory.GetCurrentDirectory());
         }
 
+        [Serializable]
+        private class OtherData : System.Runtime.Serialization.ISerializable
+        {
+            public static bool Made;
+            public OtherData() { }
+            protected OtherData(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context) { Made = true; }
+            public void GetObjectData(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context) { }
+        }
+
         [Fact]
-        public void LoadLanguageKeepsTheTextsWhenTheFileIsMissing()
+        public void LoadLanguageKeepsTheTextsWhenTheFileIsMissingOrHoldsAnotherType()
         {
             Language language = Language.Instance;
             string dataDir = Util.Instance.DataDir;
-            Util.Instance.DataDir = Path.Combine(Path.GetTempPath(), "none") + "/";
+            string other = Path.Combine(Path.GetTempPath(), "other") + "/";
+            Directory.CreateDirectory(other);
+            using (FileStream file = File.Create(other + "language.lib"))
+                new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(file, new OtherData());
             try
             {
+                Util.Instance.DataDir = Path.Combine(Path.GetTempPath(), "none") + "/";
+                Util.Instance.LoadLanguage();
+                Util.Instance.DataDir = other;
                 Util.Instance.LoadLanguage();
             }
             finally
             {
                 Util.Instance.DataDir = dataDir;
             }
+            Assert.False(OtherData.Made);
             Assert.Same(language, Language.Instance);
             Assert.Equal("Guardian", Language.Instance.GetLang(1440));
         }

@@ -219,7 +219,7 @@ namespace RennoFen.GMTool.CommonUtil
             {
                 tempInt = intType - _SUBCNT;
             }
-            return (JobType)((tempInt - _DEPTH) / 2);
+            return getRootJobType((JobType)((tempInt - _DEPTH) / 2));
 
         }
         /// <summary>

@@ -93,16 +93,15 @@ namespace RennoFen.GMTool.CommonUtil
                 int i = 0;
                 foreach (DataRow dr in dt.Rows)
                 {
-                    // Every 30000 rows a new sheet is used. Sheets 1 to 3 are fetched with Item,
-                    // which relies on the new workbook already having three sheets, and later
-                    // sheets are added.
+                    // Every 30000 rows a new sheet is used. The sheets the new workbook already has
+                    // are fetched with Item, and later sheets are added.
                     if (i % 30000 == 0)
                     {
 
                         Param = new object[1];
                         Param[0] = i / 30000 + 1;
 
-						if (i / 30000 + 1 > 3)
+						if (i / 30000 + 1 > (int)objSheets_Late.GetType().InvokeMember("Count", System.Reflection.BindingFlags.GetProperty, null, objSheets_Late, null))
 							objSheet_Late = objSheets_Late.GetType().InvokeMember("Add", System.Reflection.BindingFlags.InvokeMethod, null, objSheets_Late, null);
 						else
 							objSheet_Late = objSheets_Late.GetType().InvokeMember("Item", System.Reflection.BindingFlags.GetProperty, null, objSheets_Late, Param);
@@ -161,6 +160,8 @@ namespace RennoFen.GMTool.CommonUtil
 
                 // Any failure during export, not only a missing Excel, shows this same message.
                 UIUtil.Instance.Alert("Excel is not installed.");
+                // A background export hands the failure on to its completed handler.
+                if (isBG) throw;
             }
             finally
             {
@@ -168,8 +169,8 @@ namespace RennoFen.GMTool.CommonUtil
                 GC.Collect();
 
                 // Runs whether the export succeeds or fails, so the control is always enabled
-                // again.
-                c.Enabled = true;
+                // again; a background export does it on the UI thread when it completes.
+                if (!isBG) c.Enabled = true;
             }
         }
         public void Export(DataTable dt, bool isCaptions, System.Windows.Forms.Control c) {
@@ -201,6 +202,7 @@ namespace RennoFen.GMTool.CommonUtil
         }
         private void bgWorker_RunWorkerCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
         {
+            c.Enabled = true;
             if (e.Cancelled)
             {
                 UIUtil.Instance.SetMessage("Cancelled!", System.Drawing.Color.Red);

@@ -204,10 +204,12 @@ namespace RennoFen.GMTool.CommonUtil
 
                 fs = new FileStream(DataDir + "language.lib", FileMode.Open, FileAccess.Read);
                 fm = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+                fm.Binder = new BaseDataBinder();
 
 
                 // A failure is only logged, and the existing Language.Instance is kept.
-                Language.Instance = fm.Deserialize(fs) as Language;
+                using (fs)
+                    Language.Instance = fm.Deserialize(fs) as Language;
             }
             catch (Exception e1)
             {
@@ -224,8 +226,10 @@ namespace RennoFen.GMTool.CommonUtil
 
                 fs = new FileStream(DataDir + "commondata.lib", FileMode.Open, FileAccess.Read);
                 fm = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+                fm.Binder = new BaseDataBinder();
 
-                CommonData.Instance = fm.Deserialize(fs) as CommonData;
+                using (fs)
+                    CommonData.Instance = fm.Deserialize(fs) as CommonData;
 
             }
             catch (Exception e1)

@@ -129,15 +129,21 @@ namespace RennoFen.GMTool.CommonUtil
                 }
                 else
                 {
-                    runCallback(this.callback, null);
+                    // With no command there is no reply: the item leaves the list and its callback
+                    // runs on invokeTarget's thread at once.
+                    invokeTarget.Invoke(new MethodInvoker(delegate
+                    {
+                        Work.Instance.WorkList.Remove(this);
+                        runCallback(this.callback, null);
+                    }));
                     Status = WorkStatus.End;
                 }
             }
             catch (Exception ex)
             {
-                // Exceptions are logged and not rethrown, so e.Error in the completed handler
-                // stays null for them.
+                // Exceptions are logged and rethrown, so the completed handler shows them in e.Error.
                 Util.Instance.WriteLog(DateTime.Now + " - WORK ERROR : " + ex.Message);
+                throw;
             }
             finally
             {
