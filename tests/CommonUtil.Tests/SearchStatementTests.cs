@@ -89,6 +89,16 @@ namespace CommonUtil.Tests
             Assert.Equal(" O ", orderWith.m_OrderBy);
             Assert.Equal("WITH R", orderWith.m_Addition);
 
+            // Keywords inside a quoted value don't split it; ORDER or GROUP may come without WITH.
+            SqlParser quoted = new SqlParser("select * from a where ti='blood group' order by py");
+            Assert.Equal(" TI='BLOOD GROUP' ", quoted.GetCondition(""));
+            Assert.Equal(" PY", quoted.m_OrderBy);
+            SqlParser quotedWith = new SqlParser("VARSELECT * FROM A WHERE TI='WORK WITH DATA' WITH R=1");
+            Assert.Equal(" TI='WORK WITH DATA' ", quotedWith.GetCondition(""));
+            Assert.Equal("WITH R=1", quotedWith.m_Addition);
+            Assert.Equal(" O", new SqlParser("VARSELECT * FROM A WHERE X=1 ORDER BY O").m_OrderBy);
+            Assert.Equal(" X=1 ", new SqlParser("VARSELECT * FROM A WHERE X=1 GROUP BY G").GetCondition(""));
+
             // A parser built empty parses the statement given to GetCondition.
             Assert.Equal(" B=2", new SqlParser().GetCondition("select * from a where b=2"));
         }

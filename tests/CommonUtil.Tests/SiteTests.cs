@@ -35,6 +35,8 @@ namespace CommonUtil.Tests
             Assert.Equal("old", Config.GetSingleNode("GB", "Search", "s.xml", "/DataConfiger/db").InnerText);
             Assert.Equal("new", Config.GetNodeByConfig("Search", "", "", "s.xml", "GB", "/DataConfiger/db")[0].InnerText);
             Assert.Null(Config.GetSingleNode("GB", "Search", "missing.xml", "/DataConfiger/db"));
+            WebHost.WriteFile("config/GB/Result/1030.xml", "<DataConfiger><DbView>view</DbView></DataConfiger>");
+            Assert.Equal("view", Config.GetNodeByType("Result", "1030", "/DataConfiger/DbView", "GB")[0].InnerText);
 
             WebHost.WriteFile("skin/GB/xml/search.xml", "<DataConfiger><basic a='1'/></DataConfiger>");
             Assert.Equal("1", Config.ReadNodeAttribute(Config.GetNodeByModule("search", "basic", "GB"), "a"));

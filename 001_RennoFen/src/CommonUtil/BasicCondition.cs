@@ -73,6 +73,7 @@ namespace CommonUtil
                 builder.Append(this._strCondition);
                 bExistCondition = true;
             }
+            this._strDateCondition = "";
             this.ConstructDateCondition(this._strDateField);
             if ((this._strDateCondition != null) && (this._strDateCondition.Length > 0))
             {
@@ -118,9 +119,10 @@ namespace CommonUtil
                 {
                     builder.Append(" and ");
                 }
+                string naviCode = this._strNaviCode;
                 if (this._strNaviField == "行业代码")
                 {
-                    int beginIndex = this._strCondition.Trim().IndexOf("总库分类码='");
+                    int beginIndex = this._strCondition.IndexOf("总库分类码='");
                     if (beginIndex != -1)
                     {
                         int categoryIndex = this._strCondition.IndexOf("?", beginIndex);
@@ -136,13 +138,13 @@ namespace CommonUtil
                             {
                                 tempString = tempString + firstCatalog + "_" + result[i] + "+";
                             }
-                            this._strNaviCode = tempString.TrimEnd(new char[] { '+' });
+                            naviCode = tempString.TrimEnd(new char[] { '+' });
                         }
                     }
                 }
                 builder.Append(this._strNaviField);
                 builder.Append("='");
-                string strtemp = this._strNaviCode.Replace("'", "''").Replace("+", "?'+'");
+                string strtemp = naviCode.Replace("'", "''").Replace("+", "?'+'");
                 strtemp = strtemp.Replace(",", "?'+'");
                 builder.Append(strtemp);
                 builder.Append("?' ");

@@ -390,6 +390,7 @@ namespace CommonUtil
                     int recordnum = RSCode.GetCount();
                     if (recordnum == 0)
                     {
+                        RSCode.Close();
                         return string.Empty;
                     }
                     for (int i = 0; i < recordnum; ++i)
@@ -398,7 +399,8 @@ namespace CommonUtil
                         sb.AppendFormat("{0};", RSCode.GetValue("Sys_FLD_CLASS_CODE"));
                         RSCode.MoveNext();
                     }
-                    // Unlike the query above, this record set is not closed before returning.
+                    // Like the query above, this record set is closed before returning.
+                    RSCode.Close();
                     if (sb.Length > 0)
                     {
                         sb.Remove(sb.Length - 1, 1);

@@ -77,10 +77,9 @@ namespace CommonUtil
 			// cached object is the whole document, and xpath is applied afterwards.
 			string key="type_"+ encode + "_" + type + "_" + dbcode;
 			string dz = "";
-			// An empty dbcode gives an empty path, the load fails, and null is returned. The
-			// document is read through the default base URI, not through GetConfigFileName.
+			// An empty dbcode gives an empty path, the load fails, and null is returned.
 			if (dbcode.Length!=0)
-				dz = dbcode + ".xml";
+				dz = GetConfigFileName(dbcode + ".xml",type,encode);
 
 			XmlDataDocument cxd = GetDoc(key,dz);
 			if(cxd!=null)

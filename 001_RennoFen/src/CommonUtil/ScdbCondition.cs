@@ -218,10 +218,10 @@ namespace CommonUtil
                 }
                 else if ((this._strDBCatalog != null) && (this._strDBCatalog != ""))
                 {
-                    strWhere = strWhere + "数据库分类名称='" + this._strDBCatalog.Replace("'", "''") + "'";
+                    strWhere = strWhere + " and 数据库分类名称='" + this._strDBCatalog.Replace("'", "''") + "'";
                     if ((this._strSourceType != null) && (this._strSourceType.Length > 0))
                     {
-                        strWhere = strWhere + " and 资源种类=" + this._strSourceType;
+                        strWhere = strWhere + " and 资源种类='" + this._strSourceType.Replace("'", "''") + "'";
                     }
                 }
                 if ((strWhere != null) && (strWhere != ""))
@@ -258,7 +258,7 @@ namespace CommonUtil
                                         strViewName = (row["视图名称"] == null) ? "" : row["视图名称"].ToString();
                                         break;
                                 }
-                                if (this._strDBList.IndexOf(strViewName) == -1)
+                                if (("," + this._strDBList + ",").IndexOf("," + strViewName + ",") == -1)
                                 {
                                     this.ConstructDB(ref MainDB, ref DupDB, ref UspDB, ref iFlag, strViewName, row["表类型"].ToString(), ref bMain, ref bDup);
                                 }
@@ -302,7 +302,7 @@ namespace CommonUtil
                     {
                         foreach (DataRow row in rows)
                         {
-                            if (this._strDBList.IndexOf(row["视图名称"].ToString()) == -1)
+                            if (("," + this._strDBList + ",").IndexOf("," + row["视图名称"] + ",") == -1)
                             {
                                 this._strDBList = this._strDBList + row["视图名称"] + ",";
                             }

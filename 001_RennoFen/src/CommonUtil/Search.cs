@@ -83,13 +83,12 @@ namespace CommonUtil
                 recordSet = null;
                 return false;
             }
+            string StratTime;
+            StratTime = System.DateTime.Now.ToString();
             recordSet = ds.getRsBySql(sql, bAddRs);
             if (bLog)
             {
-                string StratTime;
-                StratTime = System.DateTime.Now.ToString();
-                // Both timestamps are taken after the query, so the logged span does not measure
-                // its duration.
+                // StratTime is taken before the query, so this log line brackets the query time.
                 Log(StratTime + "-->" + System.DateTime.Now.ToString() + "  " + sql + "(" + (null == recordSet ? ds.getLastError() : "success") + ")\r\n");
             }
             if (null == recordSet)
@@ -193,13 +192,18 @@ namespace CommonUtil
             return ds.GetConnect().GetClient().GetRecordTableName(rs);
         }
 
+        private static readonly object logLock = new object();
+
         private void Log(string strMsg)
         {
-            // One log file per day under /log/, appended in the system default encoding;
-            // concurrent requests can contend for the file.
-            StreamWriter sw = new StreamWriter(HttpContext.Current.Server.MapPath("/log/") + "\\SearchControl_" + System.DateTime.Now.ToString("yyyyMMdd") + ".txt", true, System.Text.Encoding.Default);
-            sw.WriteLine(strMsg);
-            sw.Close();
+            // One log file per day under /log/, appended in the system default encoding; requests
+            // take turns at the file.
+            lock (logLock)
+            {
+                StreamWriter sw = new StreamWriter(HttpContext.Current.Server.MapPath("/log/") + "\\SearchControl_" + System.DateTime.Now.ToString("yyyyMMdd") + ".txt", true, System.Text.Encoding.Default);
+                sw.WriteLine(strMsg);
+                sw.Close();
+            }
         }
 
     }

@@ -19,9 +19,8 @@ namespace CommonUtil
         /// <param name="sqlcommand">待解析的完整SQL语句</param>
         public SqlParser(string sqlcommand)
         {
-            // This check is case-sensitive on the original text, while the parsing itself
-            // upper-cases the statement.
-            int i = sqlcommand.IndexOf("VARSELECT", 0);
+            // The check, like the parsing itself, reads the statement upper-cased.
+            int i = sqlcommand.ToUpper().IndexOf("VARSELECT", 0);
             if (i >= 0)
             {
                 AnalyseVarSql(sqlcommand);
@@ -146,7 +145,7 @@ namespace CommonUtil
             String cond = m_Condition;
             if (cond.Length == 0)
             {
-                int i = sql.IndexOf("VARSELECT", 0);
+                int i = sql.ToUpper().IndexOf("VARSELECT", 0);
                 if (i >= 0)
                 {
                     AnalyseVarSql(sql);
@@ -259,17 +258,18 @@ namespace CommonUtil
         {
             // Collapsing GROUP BY and ORDER BY makes each keyword 5 characters, so k + 5 and m + 5
             // skip it; i + 4 skips FROM and j + 5 skips WHERE. FROM and WHERE must both be
-            // present, or IndexOf/Substring throws. Keywords are found as plain text, so GROUP or
-            // ORDER inside a value also splits there.
+            // present, or IndexOf/Substring throws. Keywords are looked for outside quoted values,
+            // in a copy whose quoted values are blanked out.
             String sql1 = sqlcommand.ToUpper().Replace("GROUP BY", "GROUP").Replace("ORDER BY", "ORDER");
             if (sql1.Trim().Length <= 0)
             {
                 return;
             }
-            int i = sql1.IndexOf("FROM", 0);
-            int j = sql1.IndexOf("WHERE", i);
-            int k = sql1.IndexOf("GROUP", j);
-            int m = sql1.IndexOf("ORDER", j);
+            String scan = Regex.Replace(sql1, "'[^']*'", x => new String('_', x.Length));
+            int i = scan.IndexOf("FROM", 0);
+            int j = scan.IndexOf("WHERE", i);
+            int k = scan.IndexOf("GROUP", j);
+            int m = scan.IndexOf("ORDER", j);
             this.m_Content = sql1.Substring(0, i);
             // For example, "SELECT * FROM CJFD WHERE TI='X' ORDER BY PY" gives table " CJFD ",
             // condition " TI='X' " and order " PY".
@@ -318,14 +318,15 @@ namespace CommonUtil
             {
                 return;
             }
-            int i = sql1.IndexOf("FROM", 0);
-            int j = sql1.IndexOf("WHERE", i);
-            int k = sql1.IndexOf("GROUP", j);
-            int m = sql1.IndexOf("ORDER", j);
+            // Keywords are looked for outside quoted values, as in AnalyseSql.
+            String scan = Regex.Replace(sql1, "'[^']*'", x => new String('_', x.Length));
+            int i = scan.IndexOf("FROM", 0);
+            int j = scan.IndexOf("WHERE", i);
+            int k = scan.IndexOf("GROUP", j);
+            int m = scan.IndexOf("ORDER", j);
             // m_Addition keeps the WITH keyword itself. When ORDER or GROUP occurs alone, a WITH
-            // after it is required for the Substring lengths. When both occur, no m_Addition is
-            // split off.
-            int n = sql1.IndexOf("WITH", j);
+            // after it is split off too. When both occur, no m_Addition is split off.
+            int n = scan.IndexOf("WITH", j);
             this.m_Content = sql1.Substring(0, i);
             this.m_TableName = sql1.Substring(i + 4, j - i - 4);
 
@@ -350,8 +351,13 @@ namespace CommonUtil
                     return;
                 }
                 m_Condition = sql1.Substring(j + 5, m - j - 5);
-                m_OrderBy = sql1.Substring(m + 5, n - m - 5);
-                m_Addition = sql1.Substring(n);
+                if (n > 0)
+                {
+                    m_OrderBy = sql1.Substring(m + 5, n - m - 5);
+                    m_Addition = sql1.Substring(n);
+                    return;
+                }
+                m_OrderBy = sql1.Substring(m + 5);
                 return;
             }
             if (m < k)
@@ -364,8 +370,13 @@ namespace CommonUtil
                     return;
                 }
                 m_Condition = sql1.Substring(j + 5, k - j - 5);
-                m_GroupBy = sql1.Substring(k + 5, n - k - 5);
-                m_Addition = sql1.Substring(n);
+                if (n > 0)
+                {
+                    m_GroupBy = sql1.Substring(k + 5, n - k - 5);
+                    m_Addition = sql1.Substring(n);
+                    return;
+                }
+                m_GroupBy = sql1.Substring(k + 5);
             }
         }
 

@@ -246,7 +246,7 @@ namespace CommonUtil
         /// <returns>XmlNode</returns>
         public XmlNode LoadDbParam()
         {
-            string strSql = "SELECT * FROM PRIBEZA_DBPARAM WHERE ";
+            string strSql = "SELECT * FROM PRIBEZA_DBPARAM";
             XmlNode rootNode = returnNode(strSql, "DBPARAM");
             return rootNode;
         }

@@ -257,9 +257,7 @@ namespace CommonUtil.SyledorCache
             //超过200条记录就不缓存了
             if (num > 200)
             {
-                // With more than 200 records, for example 201, the columns come back with zero
-                // rows.
-                return table;
+                return null;
             }
 
             for (int i = 0; i < num; i++)

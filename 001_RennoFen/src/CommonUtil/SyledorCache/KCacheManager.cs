@@ -43,9 +43,11 @@ namespace CommonUtil.SyledorCache
                 for (int i = 0; i < nodelist.Count; ++i)
                 {
                    tempvalue= XmlAdapter.ReadItem(nodelist[i], keyfiled);
-                    // Hashtable.Add throws on a duplicate key, so every node here needs a distinct
-                    // key field, unlike the static overload.
-                    ht.Add(tempvalue, nodelist[i]);
+                    // On a repeated key field the first node is kept, as in the static overload.
+                    if (!ht.ContainsKey(tempvalue))
+                    {
+                        ht.Add(tempvalue, nodelist[i]);
+                    }
                     
                 }
                 //push it to cache

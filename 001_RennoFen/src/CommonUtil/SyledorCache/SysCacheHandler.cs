@@ -69,21 +69,25 @@ namespace CommonUtil.SyledorCache
 			if(this.IsContains(cachename))
 			{
 				ht = this.GetHashCatch(cachename);
-				// When the entry exists but is not a Hashtable, this Hashtable is created and then
-				// discarded. The cache keeps the old value, yet the method still returns true.
+				// When the entry exists but is not a Hashtable, a new Hashtable with the item takes
+				// its place. Requests adding to the same table take turns.
 				if(ht!=null)
 				{
-					if(ht.Contains(itemcode))
-					{//考虑到 插入的项目已存在，则直接返回
-						return true;
-					}
+					lock(ht.SyncRoot)
+					{
+						if(ht.Contains(itemcode))
+						{//考虑到 插入的项目已存在，则直接返回
+							return true;
+						}
 
-					ht.Add(itemcode,o);
+						ht.Add(itemcode,o);
+					}
 				}
 				else
 				{
 					ht = new Hashtable();
 					ht.Add(itemcode,o);
+					return this.PushToCatch(cachename,ht);
 				}
 				return true;
 			}

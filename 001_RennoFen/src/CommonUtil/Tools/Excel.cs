@@ -58,44 +58,50 @@ namespace CommonUtil.Tools
 			{
 				return false;
 			}
-			excel.Workbooks.Add(obj);
-			global::Excel.Worksheet ws =(global::Excel.Worksheet)excel.Worksheets[1];
-			int rn, cn;
-			rn = dt.Rows.Count;
-			cn = dt.Columns.Count;
-			// Writing the whole block as a single 2-D array is much faster than setting cells one
-			// at a time. Column headers are not written.
-			object[,] ot = new object[rn,cn];
-
-			for (int i = 0; i < rn; i++)
+			try
 			{
-				for (int j = 0; j < cn; j++)
+				excel.Workbooks.Add(obj);
+				global::Excel.Worksheet ws =(global::Excel.Worksheet)excel.Worksheets[1];
+				int rn, cn;
+				rn = dt.Rows.Count;
+				cn = dt.Columns.Count;
+				// Writing the whole block as a single 2-D array is much faster than setting cells one
+				// at a time. Column headers are not written.
+				object[,] ot = new object[rn,cn];
+
+				for (int i = 0; i < rn; i++)
 				{
-					try
+					for (int j = 0; j < cn; j++)
 					{
-						ot[i,j] =  dt.Rows[i][j].ToString();
-					}
-					catch (Exception ex)
-					{
-						ot[i,j] = "";
+						try
+						{
+							ot[i,j] =  dt.Rows[i][j].ToString();
+						}
+						catch (Exception ex)
+						{
+							ot[i,j] = "";
+						}
 					}
 				}
-			}
-			ws.get_Range(ws.Cells[1, 1],
-				ws.Cells[rn, cn]).Value2 = ot;
-			ws = null;
-			global::Excel.Workbook book = (global::Excel.Workbook)excel.Workbooks[1];
-			book.RefreshAll();
+				ws.get_Range(ws.Cells[1, 1],
+					ws.Cells[rn, cn]).Value2 = ot;
+				ws = null;
+				global::Excel.Workbook book = (global::Excel.Workbook)excel.Workbooks[1];
+				book.RefreshAll();
 
-			book.SaveAs(path, obj, obj, obj, obj, obj,
-				global::Excel.XlSaveAsAccessMode.xlNoChange, obj, obj, obj, obj, obj);
-			book.Close(false, obj, obj);
-			book = null;
-			// Quit, dropping the references, and GC.Collect release the COM objects. If anything
-			// before this throws, Excel stays running.
-			excel.Quit();
-			excel = null;
-			GC.Collect();
+				book.SaveAs(path, obj, obj, obj, obj, obj,
+					global::Excel.XlSaveAsAccessMode.xlNoChange, obj, obj, obj, obj, obj);
+				book.Close(false, obj, obj);
+				book = null;
+			}
+			finally
+			{
+				// Quit, dropping the references, and GC.Collect release the COM objects, also when
+				// a step above throws.
+				excel.Quit();
+				excel = null;
+				GC.Collect();
+			}
 			return true;
 		}
 
