@@ -65,7 +65,7 @@ namespace CommonFunction.Tests
         [Fact]
         public void InsertSqlIsWrittenFromARow()
         {
-            Assert.Equal("INSERT INTO person( id,name,born,ok,note) VALUES(7,'O''Neil','20080105',1,null)",
+            Assert.Equal("INSERT INTO person( id,name,born,ok,note) VALUES(7,'O''Neil','20080105 00:00:00.000',1,null)",
                 CommonDatabase.GetInsertSql(Row(), "person"));
             Assert.Equal("INSERT INTO person( name,ok) VALUES('O''Neil',1)",
                 CommonDatabase.GetInsertSql(Row(), "person", "id", "born", "note"));
@@ -81,7 +81,7 @@ namespace CommonFunction.Tests
             row.AcceptChanges();
             row["ok"] = false;
             row["note"] = "x";
-            Assert.Equal("UPDATE person SET id=7,name='O''Neil',born='20080105',ok=0,note='x'  WHERE id=7 AND ok=1 ",
+            Assert.Equal("UPDATE person SET id=7,name='O''Neil',born='20080105 00:00:00.000',ok=0,note='x'  WHERE id=7 AND ok=1 ",
                 CommonDatabase.GetUpdateSql(row, "person", "id", "ok"));
             Assert.Equal("DELETE FROM person WHERE id=7 AND name='O''Neil' ", CommonDatabase.GetDeleteSql(row, "person", "id", "name"));
             DataRowView view = row.Table.DefaultView[0];

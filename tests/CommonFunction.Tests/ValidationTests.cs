@@ -26,6 +26,10 @@ namespace CommonFunction.Tests
             Assert.False(Util.IsValidPassWord("abc"));
             Assert.True(Util.IsValidTel("+86 10-1234567"));
             Assert.False(Util.IsValidTel("tel"));
+            // A long number that fails at its end is refused at once.
+            System.Threading.Tasks.Task<bool> longTel = System.Threading.Tasks.Task.Run(() => Util.IsValidTel("1" + new string('2', 40) + "x"));
+            Assert.True(longTel.Wait(5000));
+            Assert.False(longTel.Result);
             Assert.True(Util.IsValidMobil("13912345678"));
             Assert.True(Util.IsValidMobil("(010)1234567"));
             Assert.False(Util.IsValidMobil("12"));
@@ -34,6 +38,8 @@ namespace CommonFunction.Tests
             Assert.True(Util.IsValidDate("2008-1-5"));
             Assert.False(Util.IsValidDate("1700-01-01"));
             Assert.False(Util.IsValidDate("2008/01/05"));
+            Assert.False(Util.IsValidDate("2008-15-05"));
+            Assert.False(Util.IsValidDate("2008-02-30"));
             Assert.True(Util.IsValidEnName("abc1"));
             Assert.False(Util.IsValidEnName("123"));
             Assert.True(Util.IsValidUrl("http://www.example.com/a?b=1"));

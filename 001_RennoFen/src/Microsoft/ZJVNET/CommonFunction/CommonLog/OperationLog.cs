@@ -51,7 +51,7 @@ namespace Microsoft.ZJVNET.CommonFunction.CommonLog
 			cmd.Parameters.Add("@operID",SqlDbType.VarChar).Value=operID;
 			cmd.Parameters.Add("@operName",SqlDbType.VarChar).Value=operName;
 			cmd.Parameters.Add("@actionCode",SqlDbType.VarChar).Value=(object)actionCode ?? DBNull.Value;
-			cmd.Parameters.Add("@actionDescription",SqlDbType.VarChar,200).Value=actionDescription;
+			cmd.Parameters.Add("@actionDescription",SqlDbType.VarChar,200).Value=(object)actionDescription ?? DBNull.Value;
 			cmd.Parameters.Add("@actionResult",SqlDbType.VarChar).Value=(object)actionResult ?? DBNull.Value;
 
 			try

@@ -101,6 +101,7 @@ namespace Microsoft.ZJVNET.CommonFunction.CommonUtil
                 m_Conn.Open();
 
 			m_Command = new SqlCommand(selectSql, (SqlConnection)m_Conn);
+			m_Command.Transaction = m_Trans;
 			m_Adapter = new SqlDataAdapter((SqlCommand)m_Command);
             DataSet dataset = new DataSet();
 			m_Adapter.FillSchema(dataset,SchemaType.Source);
@@ -124,6 +125,7 @@ namespace Microsoft.ZJVNET.CommonFunction.CommonUtil
                 m_Conn.Open();
 
 			m_Command = new SqlCommand(selectSql, (SqlConnection)m_Conn);
+			m_Command.Transaction = m_Trans;
 			m_Adapter = new SqlDataAdapter((SqlCommand)m_Command);
 			DataSet dataset = new DataSet();
 			m_Adapter.TableMappings.Add("Table", tableName);
@@ -146,6 +148,7 @@ namespace Microsoft.ZJVNET.CommonFunction.CommonUtil
                 m_Conn.Open();
 
             m_Command = new SqlCommand(selectSql, (SqlConnection)m_Conn);
+            m_Command.Transaction = m_Trans;
             m_Adapter = new SqlDataAdapter((SqlCommand)m_Command);
             m_Adapter.FillSchema(schemaDataSet, SchemaType.Source);
         }
@@ -165,6 +168,7 @@ namespace Microsoft.ZJVNET.CommonFunction.CommonUtil
                 m_Conn.Open();
 
             m_Command = new SqlCommand(selectSql, (SqlConnection)m_Conn);
+            m_Command.Transaction = m_Trans;
             m_Adapter = new SqlDataAdapter((SqlCommand)m_Command);
             m_Adapter.TableMappings.Add("Table", tableName);
 
@@ -414,6 +418,7 @@ namespace Microsoft.ZJVNET.CommonFunction.CommonUtil
 			SqlCommandBuilder sqlCommandBuilder = new SqlCommandBuilder((SqlDataAdapter)m_Adapter);
 			sqlCommandBuilder.QuotePrefix = "[";
 			sqlCommandBuilder.QuoteSuffix = "]";
+			m_Adapter.TableMappings.Add("Table", tableName);
 			m_Command.Transaction = m_Trans;
 			m_Adapter.Update(ds);
 		}
@@ -573,7 +578,7 @@ namespace Microsoft.ZJVNET.CommonFunction.CommonUtil
             SqlParameter[] aParam = new SqlParameter[aRow.Table.Columns.Count];
 
             DataSet aDataset = OpenSQL(
-                "select COLUMN_NAME,CHARACTER_MAXIMUM_LENGTH from INFORMATION_SCHEMA.COLUMNS where TABLE_NAME=@TableName AND (DATA_TYPE='varchar' OR DATA_TYPE='text')",
+                "select COLUMN_NAME,CHARACTER_MAXIMUM_LENGTH from INFORMATION_SCHEMA.COLUMNS where TABLE_NAME=@TableName AND DATA_TYPE IN ('varchar','text','nvarchar','ntext','char','nchar')",
                 new SqlParameter("@TableName", tableName));
             DataTable aDataTable = aDataset.Tables[0];
             //循环处理每个列
@@ -629,7 +634,7 @@ namespace Microsoft.ZJVNET.CommonFunction.CommonUtil
             ArrayList valueAarry = new ArrayList();
             
             DataSet aDataset = OpenSQL(
-                "select COLUMN_NAME,CHARACTER_MAXIMUM_LENGTH from INFORMATION_SCHEMA.COLUMNS where TABLE_NAME=@TableName AND DATA_TYPE='varchar'",
+                "select COLUMN_NAME,CHARACTER_MAXIMUM_LENGTH from INFORMATION_SCHEMA.COLUMNS where TABLE_NAME=@TableName AND DATA_TYPE IN ('varchar','text','nvarchar','ntext','char','nchar')",
                 new SqlParameter("@TableName", tableName));
             DataTable aDataTable = aDataset.Tables[0];
             //遍历该表中的每一列名
@@ -684,7 +689,7 @@ namespace Microsoft.ZJVNET.CommonFunction.CommonUtil
             SqlParameter[] aParam = new SqlParameter[aRow.Table.Columns.Count];
 
             DataSet aDataset = OpenSQL(
-                "select COLUMN_NAME,CHARACTER_MAXIMUM_LENGTH from INFORMATION_SCHEMA.COLUMNS where TABLE_NAME=@TableName AND DATA_TYPE='varchar'",
+                "select COLUMN_NAME,CHARACTER_MAXIMUM_LENGTH from INFORMATION_SCHEMA.COLUMNS where TABLE_NAME=@TableName AND DATA_TYPE IN ('varchar','text','nvarchar','ntext','char','nchar')",
                 new SqlParameter("@TableName", tableName));
             DataTable aDataTable = aDataset.Tables[0];
             //遍历该表中的每一列名
@@ -752,7 +757,7 @@ namespace Microsoft.ZJVNET.CommonFunction.CommonUtil
             else if (dbObject is string || dbObject is string)
                 return "'" + dbObject.ToString().Replace("'", "''") + "'";
             else if (dbObject is DateTime)
-                return "'" + ((DateTime)dbObject).ToString("yyyyMMdd") + "'";
+                return "'" + ((DateTime)dbObject).ToString("yyyyMMdd HH:mm:ss.fff") + "'";
             else if (dbObject is bool || dbObject is Boolean)
                 return ((bool)dbObject) ? "1" : "0";
             else
@@ -868,7 +873,7 @@ namespace Microsoft.ZJVNET.CommonFunction.CommonUtil
 
             for (int i=0; i< keyFields.Length;i++)
                 if (i == 0)
-                    strRslt += keyFields[i] + "=" + DBObjectToString(aRow[keyFields[i]] )+ " ";
+                    strRslt += keyFields[i] + "=" + DBObjectToString(aRow[keyFields[i], DataRowVersion.Original])+ " ";
                 else
                     strRslt += "AND " + keyFields[i] + "=" + DBObjectToString(aRow[keyFields[i], DataRowVersion.Original]) + " ";
             

@@ -62,7 +62,11 @@ namespace Microsoft.ZJVNET.CommonFunction.CommonUtil
             byte[] srcBytesArray = encoding.GetBytes(str);
 
             if (srcBytesArray.Length > len && len > 0)
-                return encoding.GetString(srcBytesArray, 0, len);
+            {
+                // A cut inside a double-byte character drops that character.
+                string cut = encoding.GetString(srcBytesArray, 0, len);
+                return cut.Length == 0 || cut[cut.Length - 1] == str[cut.Length - 1] ? cut : cut.Substring(0, cut.Length - 1);
+            }
             else
                 return str;
 
@@ -99,7 +103,7 @@ namespace Microsoft.ZJVNET.CommonFunction.CommonUtil
         public static bool IsValidTel(string Tel)
         {
             Regex regex;
-            regex = new Regex("^[+]{0,1}(\\d){1,3}[ ]?([-]?((\\d)|[ ]){1,12})+$");
+            regex = new Regex("^[+]{0,1}(\\d){1,3}[ ]?([-]?((\\d)|[ ]))+$");
             return regex.IsMatch(Tel);
         }
 
@@ -113,7 +117,7 @@ namespace Microsoft.ZJVNET.CommonFunction.CommonUtil
         public static bool IsValidZip(string Zip)
         {
             Regex regex;
-            regex = new Regex("[1-9]{1}(\\d+){5}");
+            regex = new Regex("^[1-9]{1}(\\d){5}$");
             return regex.IsMatch(Zip);
         }
 
@@ -121,7 +125,8 @@ namespace Microsoft.ZJVNET.CommonFunction.CommonUtil
         {
             Regex regex;
             regex = new Regex("^[12]{1}(\\d){3}[-][01]?(\\d){1}[-][0123]?(\\d){1}$");
-            if (!regex.IsMatch(Date))
+            DateTime day;
+            if (!regex.IsMatch(Date) || !DateTime.TryParseExact(Date, "yyyy-M-d", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out day))
                 return false;
 
             if (Date.CompareTo("1753-01-01") < 0)

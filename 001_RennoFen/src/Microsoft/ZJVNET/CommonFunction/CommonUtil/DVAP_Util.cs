@@ -139,7 +139,7 @@ namespace Microsoft.ZJVNET.CommonFunction.CommonUtil
         /// </summary>
         public static bool ValidateDate(string sDate)
         {
-            string pattern = @"\b(?<year>\d{4})-(?<month>\d{1,2})-(?<day>\d{1,2})\b";
+            string pattern = @"^(?<year>\d{4})-(?<month>\d{1,2})-(?<day>\d{1,2})$";
             System.Text.RegularExpressions.Regex r = new System.Text.RegularExpressions.Regex(pattern);
            
          
@@ -375,7 +375,7 @@ namespace Microsoft.ZJVNET.CommonFunction.CommonUtil
         //验证数据长度，必须是数字
         public static bool ValidateNumstr(string numstr, string numLength)
         {
-            string regularstr = @"\d{" + numLength + @"}";
+            string regularstr = @"^\d{" + numLength + @"}$";
             System.Text.RegularExpressions.Regex r = new System.Text.RegularExpressions.Regex(regularstr);
 
             return r.IsMatch(numstr);
