@@ -104,13 +104,13 @@ namespace UpdateUtil
 			}
 			while ((line.IndexOf("$flag") < 0) && (needBreakCount <= 10));
 			//读取到文件信息
-			if (line != null && line.IndexOf("$flag") < 0)
+			if (line == null || line.IndexOf("$flag") < 0)
 			{
 				throw new DownloadException("从服务器中获取到的数据不符合规定格式");
 			}
 
 			#region 读取数据返回状态标记
-			string flagStatus = reader.ReadLine().Trim().ToLower();
+			string flagStatus = (reader.ReadLine() ?? string.Empty).Trim().ToLower();
 			if (flagStatus.StartsWith("fail"))
 			{
 				#region 读取数据返回状态描述
@@ -130,11 +130,11 @@ namespace UpdateUtil
 				}
 				while ((line.IndexOf("$msg") < 0) && (needBreakCount <= 10));
 
-				if (line != null && line.IndexOf("$msg") < 0)
+				if (line == null || line.IndexOf("$msg") < 0)
 				{
 					throw new DownloadException("从服务器中获取到的数据不符合规定格式");
 				}
-				string strFailMsg = reader.ReadLine().Trim();
+				string strFailMsg = (reader.ReadLine() ?? string.Empty).Trim();
 				throw new DownloadException(strFailMsg);
 				#endregion
 			}
@@ -157,7 +157,7 @@ namespace UpdateUtil
 			}
 			while ((line.IndexOf("$size") < 0) && (needBreakCount <= 10));
 			//读取到文件大小信息
-			if (line != null && line.IndexOf("$size") < 0)
+			if (line == null || line.IndexOf("$size") < 0)
 			{
 				throw new DownloadException("从服务器中获取到的数据不符合规定格式");
 			}
@@ -180,13 +180,17 @@ namespace UpdateUtil
 			}
 			while ((line.IndexOf("$data") < 0) && (needBreakCount <= 10));
 			//读取到数据
-			if (line != null && line.IndexOf("$data") < 0)
+			if (line == null || line.IndexOf("$data") < 0)
 			{
 				throw new DownloadException("从服务器中获取到的数据不符合规定格式");
 			}
 
 			curOperate = "正在下载文件" + updateFile.Name + " (0/" + Util.GetFileSize(updateFile.Size) + ")";
 			line = reader.ReadLine();//读取数据第一行
+			if (line == null)
+			{
+				throw new DownloadException("从服务器中获取到的数据不符合规定格式");
+			}
 
 			#endregion
 

@@ -77,6 +77,8 @@ namespace UpdateUtil
 		/// </summary>
 		protected static void SetProValue()
 		{
+			if (totalSize <= 0)
+				return;
 			int tempValue = (int)(curSize / (totalSize * 1.0) * (proMaxValue - proMinValue) + proMinValue);
 			if (tempValue > proMaxValue)
 				proCurValue = proMaxValue;

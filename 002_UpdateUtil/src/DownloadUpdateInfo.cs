@@ -163,7 +163,7 @@ namespace UpdateUtil
             }
             while ((line.IndexOf("$flag") < 0) && (needBreakCount <= 10));
             //读取到文件信息
-            if (line != null && line.IndexOf("$flag") < 0)
+            if (line == null || line.IndexOf("$flag") < 0)
             {
                 throw new DownloadException("从服务器中获取到的数据不符合规定格式");
             }
@@ -194,7 +194,7 @@ namespace UpdateUtil
                 }
                 while ((line.IndexOf("$msg") < 0) && (needBreakCount <= 10));
 
-                if (line != null && line.IndexOf("$msg") < 0)
+                if (line == null || line.IndexOf("$msg") < 0)
                 {
                     throw new DownloadException("从服务器中获取到的数据不符合规定格式");
                 }
@@ -226,7 +226,7 @@ namespace UpdateUtil
             }
             while ((line.IndexOf("$size") < 0) && (needBreakCount <= 10));
             //读取到文件大小信息
-            if (line != null && line.IndexOf("$size") < 0)
+            if (line == null || line.IndexOf("$size") < 0)
             {
                 throw new DownloadException("从服务器中获取到的数据不符合规定格式");
             }
@@ -249,7 +249,7 @@ namespace UpdateUtil
             }
             while ((line.IndexOf("$data") < 0) && (needBreakCount <= 10));
             //读取到数据
-            if (line != null && line.IndexOf("$data") < 0)
+            if (line == null || line.IndexOf("$data") < 0)
             {
                 throw new DownloadException("从服务器中获取到的数据不符合规定格式");
             }
@@ -319,8 +319,11 @@ namespace UpdateUtil
             finally
             {
 				DownloadInfo.curSize = 0;
-                sw.Flush();
-                sw.Close();
+                if (sw != null)
+                {
+                    sw.Flush();
+                    sw.Close();
+                }
             }
             #endregion
         }

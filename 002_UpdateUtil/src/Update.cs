@@ -117,11 +117,6 @@ namespace UpdateUtil
 				//获取接收的文件全名
 				string storedFileName = GetStoredFileFullName(updateFile);
 
-                if (fileFullName != "" && updateFile.Path == "@System")
-                {
-                    fileFullName = fileFullName + "\\" + updateFile.Name;
-                }
-
 				//拷贝接收的文件到按规则生成的文件全名中
 				CopyFile(storedFileName, fileFullName);
 
@@ -155,6 +150,8 @@ namespace UpdateUtil
 				{
 					//升级系统目录文件,不需要判断文件是否已经存在于系统目录中
 					strPath = Environment.SystemDirectory;
+					if (strPath != "")
+						strPath = strPath + "\\" + updateFile.Name;
 				}
 				else if (updateFile.Path != "")
 				{
@@ -238,9 +235,9 @@ namespace UpdateUtil
 					string strSubKeyName = "SOFTWARE\\" + groupName + "\\" + strClassName;
 
 					RegistryKey hkcu = null;
-					if (isHaveSubKey(hklm.GetSubKeyNames(), strClassName))
+					if (isHaveSubKey(hklm.CreateSubKey("SOFTWARE\\" + groupName).GetSubKeyNames(), strClassName))
 					{
-						hkcu = hklm.OpenSubKey(strSubKeyName);
+						hkcu = hklm.OpenSubKey(strSubKeyName, true);
 					}
 					else
 					{
@@ -252,10 +249,10 @@ namespace UpdateUtil
 					{
 						hkcu.SetValue("FileVersion", version);
 						hkcu.SetValue("FilePath", fileFullName);
-					}
 
-					//注册表写入关闭
-					hkcu.Close();
+						//注册表写入关闭
+						hkcu.Close();
+					}
 				}
 			}
 		}
@@ -275,7 +272,7 @@ namespace UpdateUtil
 			{
 				for (int i = 0; i < strAllKeyName.Length; i++)
 				{
-					if (strAllKeyName[i].ToLower() == strFindKey)
+					if (strAllKeyName[i].ToLower() == strFindKey.ToLower())
 					{
 						bHaveThisKey = true;
 						break;

@@ -55,6 +55,8 @@ namespace UpdateUtil
 
 			//设置_config
 			_config = null;
+			downloadUpdatefileListUrl = null;
+			downloadUpdatefileUrl = null;
 			LoadConfigXml();
 		}
 		#endregion
