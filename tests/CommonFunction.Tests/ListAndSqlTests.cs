@@ -6,7 +6,7 @@ using Xunit;
 
 namespace CommonFunction.Tests
 {
-    // Z2 and Z3: web list controls, and SQL written from data rows.
+    // Web list controls, and SQL written from data rows.
     public class ListAndSqlTests
     {
         private static T List<T>(params string[] values) where T : ListControl, new()

@@ -4,7 +4,7 @@ using Util = Microsoft.ZJVNET.CommonFunction.CommonUtil.CommonUtil;
 
 namespace CommonFunction.Tests
 {
-    // Z1: validating input text.
+    // Validating input text.
     public class ValidationTests
     {
         [Fact]

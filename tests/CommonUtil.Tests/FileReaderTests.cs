@@ -7,7 +7,7 @@ using Xunit;
 
 namespace CommonUtil.Tests
 {
-    // W3 and W8: reading XML files and nodes, and filling an HTML template.
+    // Reading XML files and nodes, and filling an HTML template.
     public class FileReaderTests : IDisposable
     {
         private readonly string dir = Path.Combine(Path.GetTempPath(), "xml" + Guid.NewGuid().ToString("N"));

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace CommonUtil.Tests
 {
-    // W1 and W2: building a search statement, splitting it and describing its condition.
+    // Building a search statement, splitting it and describing its condition.
     public class SearchStatementTests
     {
         private static BasicCondition Condition(string dbList, string condition)

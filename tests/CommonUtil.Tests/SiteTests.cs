@@ -10,7 +10,8 @@ using Xunit;
 
 namespace CommonUtil.Tests
 {
-    // W4 to W7, each body running inside an ASP.NET application over its own site folder.
+    // The site configuration, session values, cache and localised strings, each body running inside
+    // an ASP.NET application over its own site folder.
     public class SiteTests : IDisposable
     {
         private readonly WebHost host = WebHost.Create();

@@ -14,7 +14,7 @@ using Xunit;
 
 namespace GMTool.Tests
 {
-    // G2, G3, G9 and G10: the base form and tab, the grid's button column and the Excel export.
+    // The base form and tab, the grid's button column and the Excel export.
     public class FormTests
     {
         private class StyledForm : FrmBase

@@ -15,7 +15,7 @@ using Xunit;
 
 namespace GMTool.Tests
 {
-    // G5, G6 and G8: the job tree, the cash item records and Util.
+    // The job tree, the cash item records and Util.
     public class ModelTests
     {
         public ModelTests()

@@ -13,7 +13,7 @@ using Xunit;
 
 namespace GMTool.Tests
 {
-    // G1, G4 and G7: the start, the item list and the common tables.
+    // The start, the item list and the common tables.
     public class StartTests
     {
         private static IEnumerable<T> All<T>(Control control) where T : Control

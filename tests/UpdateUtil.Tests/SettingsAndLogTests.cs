@@ -7,7 +7,7 @@ using Xunit;
 
 namespace UpdateUtil.Tests
 {
-    // U1 and U5: the updater's settings, its file list, its error texts and sizes.
+    // The updater's settings, its file list, its error texts and sizes.
     public class SettingsAndLogTests
     {
         private static string Dir

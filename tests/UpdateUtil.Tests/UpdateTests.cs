@@ -7,7 +7,7 @@ using Xunit;
 
 namespace UpdateUtil.Tests
 {
-    // U2 to U4: checking for, downloading and applying an update from the update server's stand-in.
+    // Checking for, downloading and applying an update from the update server's stand-in.
     public class UpdateTests : IDisposable
     {
         private readonly string serverDir = Path.Combine(Path.GetTempPath(), "srv" + Guid.NewGuid().ToString("N")) + "/";
