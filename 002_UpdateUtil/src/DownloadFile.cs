@@ -71,8 +71,7 @@ namespace UpdateUtil
 					httpWebResponse = null;
 				}
 
-                DownloadException dex = new DownloadException("未能连接到服务器，请确保连接到网络上并且下载数据的服务器地址配置正确");
-                throw dex;
+                throw new DownloadException("未能连接到服务器，请确保连接到网络上并且下载数据的服务器地址配置正确");
 			}
 			return reader;
 		}
@@ -238,8 +237,7 @@ namespace UpdateUtil
             string md5 = CommonUtil.MD5Crypt.Encrypt(bytesDownload);
             if (updateFile.Md5 != md5)
             {
-                DownloadException dex = new DownloadException("下载的升级文件不正确");
-                throw dex;
+                throw new DownloadException("下载的升级文件不正确");
             }
 
 			//创建文件，并将下载的数据写入到文件中

@@ -69,9 +69,8 @@ namespace UpdateUtil
                         webResponse.Close();
                     }
 
-                    DownloadException dex = new DownloadException("未能连接到服务器，请确保连接到网络上并且下载数据的服务器地址配置正确");
                     Log.ErrorHandler("未能连接到服务器", e);
-                    throw dex;
+                    throw new DownloadException("未能连接到服务器，请确保连接到网络上并且下载数据的服务器地址配置正确");
                 }
                 #endregion
 
@@ -283,7 +282,7 @@ namespace UpdateUtil
                 int writeCount = 0;
                 string strReadLine = null;
 
-                System.Text.Encoding ascii = System.Text.Encoding.UTF8;
+                System.Text.Encoding utf8 = System.Text.Encoding.UTF8;
 
                 while (true)
                 {
@@ -298,7 +297,7 @@ namespace UpdateUtil
                     strReadLine = strReadLine.Trim();
                     //写入到文件中，为了方便起见换行写入，文件大小并不准确
                     sw.WriteLine(strReadLine);
-					DownloadInfo.curSize += (ascii.GetBytes(strReadLine)).Length;
+					DownloadInfo.curSize += utf8.GetBytes(strReadLine).Length;
                     if (writeCount == 10)//10行进行一次设置
                     {
 						DownloadInfo.SetProValue();

@@ -67,8 +67,7 @@ namespace UpdateUtil
 				//删除备份文件
 				DelBackupFiles(lstUpdateFiles);
 				//抛出异常
-                UpdateException updateEx = new UpdateException(e.StackTrace);
-                throw updateEx;
+                throw new UpdateException(e.StackTrace);
 			}
 			finally
 			{
@@ -166,8 +165,7 @@ namespace UpdateUtil
 			catch (WebException we)
 			{
 				UpdateLog.ErrorHandler("下载更新文件出错", we);
-				DownloadException updateEx = new DownloadException(we.StackTrace);
-				throw updateEx;
+				throw new DownloadException(we.StackTrace);
 			}
 
 			return strPath;
@@ -234,24 +232,24 @@ namespace UpdateUtil
 					//注册表目录名
 					string strSubKeyName = "SOFTWARE\\" + groupName + "\\" + strClassName;
 
-					RegistryKey hkcu = null;
+					RegistryKey classKey = null;
 					if (isHaveSubKey(hklm.CreateSubKey("SOFTWARE\\" + groupName).GetSubKeyNames(), strClassName))
 					{
-						hkcu = hklm.OpenSubKey(strSubKeyName, true);
+						classKey = hklm.OpenSubKey(strSubKeyName, true);
 					}
 					else
 					{
-						hkcu = hklm.CreateSubKey(strSubKeyName);
+						classKey = hklm.CreateSubKey(strSubKeyName);
 					}
 
 					//置注册表中的值
-					if (hkcu != null)
+					if (classKey != null)
 					{
-						hkcu.SetValue("FileVersion", version);
-						hkcu.SetValue("FilePath", fileFullName);
+						classKey.SetValue("FileVersion", version);
+						classKey.SetValue("FilePath", fileFullName);
 
 						//注册表写入关闭
-						hkcu.Close();
+						classKey.Close();
 					}
 				}
 			}

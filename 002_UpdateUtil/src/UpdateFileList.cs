@@ -160,8 +160,7 @@ namespace UpdateUtil
 			}
 			else
 			{
-				UpdateException ue = new UpdateException("未找到升级文件列表文件");
-				throw ue;
+				throw new UpdateException("未找到升级文件列表文件");
 			}
 
 		}

@@ -36,7 +36,7 @@ namespace UpdateUtil
         private static IList GetChildTypes(string baseTypeName, Assembly assembly)
         {
 
-            ArrayList rej = new ArrayList();
+            ArrayList childTypes = new ArrayList();
 
             if (assembly == null)
             {
@@ -54,11 +54,11 @@ namespace UpdateUtil
                 // is checked.
                 if (types[i].BaseType.FullName.IndexOf(baseTypeName) >= 0)
                 {
-                    rej.Add(types[i]);
+                    childTypes.Add(types[i]);
                 }
             }
 
-            return rej;
+            return childTypes;
         }
 
         /// <summary>
