@@ -129,9 +129,7 @@ namespace CommonUtil
                         if (categoryIndex != -1)
                         {
                             string firstCatalog = this._strCondition.Substring(beginIndex + 7, (categoryIndex - beginIndex) - 7);
-                            char[] trimChars = new char[1];
-                            trimChars[0] = '\'';
-                            firstCatalog = firstCatalog.Trim(trimChars);
+                            firstCatalog = firstCatalog.Trim('\'');
                             string[] result = this._strNaviCode.Split(new char[] { '+' });
                             string tempString = string.Empty;
                             for (int i = 0; i < result.Length; i++)

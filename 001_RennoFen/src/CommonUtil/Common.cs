@@ -210,7 +210,6 @@ namespace CommonUtil
             string redEnd = "</font>";
             if (inString != null)
             {
-                int length = inString.Length;
                 inString = inString.Replace("###", redStart);
                 inString = inString.Replace("$$$", redEnd);
             }

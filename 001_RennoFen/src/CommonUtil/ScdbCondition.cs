@@ -200,8 +200,7 @@ namespace CommonUtil
                 if ((this._strDBList != null) && (this._strDBList != ""))
                 {
                     string strDBViews = this._strDBList.Replace(',', '+').Replace(' ', '+');
-                    char[] separator = new char[] { '+' };
-                    string[] strArr = strDBViews.Split(separator);
+                    string[] strArr = strDBViews.Split('+');
                     strWhere = strWhere + " and (";
                     for (int i = 0; i < strArr.Length; i++)
                     {
@@ -500,22 +499,16 @@ namespace CommonUtil
                     {
                         if (newKey != string.Empty)
                         {
-                            char[] trimChars = new char[1];
-                            trimChars[0] = '+';
-                            builder.Append("主题词=" + QuoteCodes(mainKey.Trim(trimChars)) + " or ");
+                            builder.Append("主题词=" + QuoteCodes(mainKey.Trim('+')) + " or ");
                         }
                         else
                         {
-                            char[] trimChars = new char[1];
-                            trimChars[0] = '+';
-                            builder.Append("主题词=" + QuoteCodes(mainKey.Trim(trimChars)));
+                            builder.Append("主题词=" + QuoteCodes(mainKey.Trim('+')));
                         }
                     }
                     if (newKey != string.Empty)
                     {
-                        char[] trimChars = new char[1];
-                        trimChars[0] = '+';
-                        builder.Append("语义树条码=" + QuoteCodes(newKey.Trim(trimChars)));
+                        builder.Append("语义树条码=" + QuoteCodes(newKey.Trim('+')));
                     }
                     builder.Append(") ");
                     bExistCondition = true;
@@ -558,22 +551,16 @@ namespace CommonUtil
                     {
                         if (newKey != string.Empty)
                         {
-                            char[] trimChars = new char[1];
-                            trimChars[0] = '+';
-                            builder.Append("主题词=" + QuoteCodes(mainKey.Trim(trimChars)) + " or ");
+                            builder.Append("主题词=" + QuoteCodes(mainKey.Trim('+')) + " or ");
                         }
                         else
                         {
-                            char[] trimChars = new char[1];
-                            trimChars[0] = '+';
-                            builder.Append("主题词=" + QuoteCodes(mainKey.Trim(trimChars)));
+                            builder.Append("主题词=" + QuoteCodes(mainKey.Trim('+')));
                         }
                     }
                     if (newKey != string.Empty)
                     {
-                        char[] trimChars = new char[1];
-                        trimChars[0] = '+';
-                        builder.Append("语义树条码=" + QuoteCodes(newKey.Trim(trimChars)));
+                        builder.Append("语义树条码=" + QuoteCodes(newKey.Trim('+')));
                     }
                     builder.Append(") ");
                     bExistCondition = true;
@@ -603,9 +590,7 @@ namespace CommonUtil
                 {
                     return this._strDBList;
                 }
-                char[] separator = new char[1];
-                separator[0] = ',';
-                string[] dbs = dblist.Split(separator);
+                string[] dbs = dblist.Split(',');
                 StringBuilder sbTemp = new StringBuilder();
                 for (int i = 0; i < dbs.Length; i++)
                 {
@@ -650,13 +635,10 @@ namespace CommonUtil
                 string strRes = "";
                 while (!rstemp.IsEOF())
                 {
-                    char[] whereSeparator = new char[1];
-                    whereSeparator[0] = ',';
-                    string[] sTemp = strWhere.Split(whereSeparator);
+                    string[] sTemp = strWhere.Split(',');
                     for (int j = 0; j < sTemp.Length; j++)
                     {
-                        string previous = strRes;
-                        strRes = previous + "," + sTemp[j] + "_" + rstemp.GetValue("sys_fld_class_alias");
+                        strRes = strRes + "," + sTemp[j] + "_" + rstemp.GetValue("sys_fld_class_alias");
                     }
                     rstemp.MoveNext();
                 }

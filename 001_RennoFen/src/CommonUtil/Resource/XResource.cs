@@ -75,10 +75,8 @@ namespace  CommonUtil.Resource
                     , m_language, filename));
 
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-
-                string temp = ex.Message;
                 return false;
             }
             

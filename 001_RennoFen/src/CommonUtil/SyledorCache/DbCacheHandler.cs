@@ -199,11 +199,11 @@ namespace CommonUtil.SyledorCache
             for (int i = 0; i < num; i++)
             {
 
-                value = rs.GetValue(0);
-                key = rs.GetValue(1);
-                if (!ht.Contains(value))
+                key = rs.GetValue(0);
+                value = rs.GetValue(1);
+                if (!ht.Contains(key))
                 {
-                    ht.Add(value, key);
+                    ht.Add(key, value);
                 }
                 rs.MoveNext();
             }

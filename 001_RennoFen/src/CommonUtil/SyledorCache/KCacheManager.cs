@@ -66,7 +66,7 @@ namespace CommonUtil.SyledorCache
             XmlObject[] xo = GetCatchFiles();
             if (xo == null)
                 return false;
-            string filepath = null;
+            string keyvalue = null;
             string name = null;
             SysCacheHandler syshandler = new SysCacheHandler();
             for (int cc = 0; cc < xo.Length; ++cc)
@@ -93,11 +93,11 @@ namespace CommonUtil.SyledorCache
                         Hashtable ht = new Hashtable();
                         for (int i = 0; i < nodelist.Count; ++i)
                         {
-                            filepath = XmlAdapter.ReadItem(nodelist[i], temp.KeyField);
+                            keyvalue = XmlAdapter.ReadItem(nodelist[i], temp.KeyField);
 
-                            if (!ht.ContainsKey(filepath))
+                            if (!ht.ContainsKey(keyvalue))
                             {
-                                ht.Add(filepath, nodelist[i]);
+                                ht.Add(keyvalue, nodelist[i]);
                             }
                         }
                         //push it to cache

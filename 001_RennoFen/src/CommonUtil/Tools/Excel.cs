@@ -29,9 +29,9 @@ namespace CommonUtil.Tools
 				return null;
 
 			// Only the sheet named Sheet1 is read.
-			OleDbDataAdapter ds = new OleDbDataAdapter("SELECT *  FROM [Sheet1$]", new StringBuilder().AppendFormat(EXCEL_CONN, fileName).ToString());
+			OleDbDataAdapter adapter = new OleDbDataAdapter("SELECT *  FROM [Sheet1$]", new StringBuilder().AppendFormat(EXCEL_CONN, fileName).ToString());
 			DataSet d = new System.Data.DataSet();
-			int i = ds.Fill(d);
+			int i = adapter.Fill(d);
 			// Returns null when there are no data rows.
 			if (i > 0)
 				return d;
