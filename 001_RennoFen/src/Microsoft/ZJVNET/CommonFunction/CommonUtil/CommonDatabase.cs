@@ -411,8 +411,7 @@ namespace Microsoft.ZJVNET.CommonFunction.CommonUtil
 			if ( m_Conn.State != ConnectionState.Open )
                 m_Conn.Open();
 
-            string strSelect;
-            strSelect = "SELECT * FROM " + tableName;
+            string strSelect = "SELECT * FROM " + tableName;
 			m_Command = new SqlCommand(strSelect, (SqlConnection)m_Conn);
 			m_Adapter = new SqlDataAdapter((SqlCommand)m_Command);
 			SqlCommandBuilder sqlCommandBuilder = new SqlCommandBuilder((SqlDataAdapter)m_Adapter);
@@ -754,11 +753,11 @@ namespace Microsoft.ZJVNET.CommonFunction.CommonUtil
         {
             if (dbObject == DBNull.Value)
                 return "null";
-            else if (dbObject is string || dbObject is string)
+            else if (dbObject is string)
                 return "'" + dbObject.ToString().Replace("'", "''") + "'";
             else if (dbObject is DateTime)
                 return "'" + ((DateTime)dbObject).ToString("yyyyMMdd HH:mm:ss.fff") + "'";
-            else if (dbObject is bool || dbObject is Boolean)
+            else if (dbObject is bool)
                 return ((bool)dbObject) ? "1" : "0";
             else
                 return dbObject.ToString();

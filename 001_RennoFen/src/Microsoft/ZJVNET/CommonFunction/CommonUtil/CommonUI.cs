@@ -189,7 +189,7 @@ namespace Microsoft.ZJVNET.CommonFunction.CommonUtil
             {
                 if (li.Selected)
                 {
-                    result = result + li.Value.ToString() + ",";
+                    result = result + li.Value + ",";
                 }
             }
             if (result.Length > 0)

@@ -7,15 +7,13 @@ namespace Microsoft.ZJVNET.CommonFunction.CommonUtil
     {
         private static bool IsStrongPassword(string password)
         {
-            Regex regex;
-            regex = new Regex("^(?=.*\\d)(?=.*[a-z])(?=.*[A-Z]).{8,10}$");
+            Regex regex = new Regex("^(?=.*\\d)(?=.*[a-z])(?=.*[A-Z]).{8,10}$");
             return regex.IsMatch(password);
         }
 
         public static bool IsValidEmail(string email)
         {
-            Regex regex;
-            regex = new Regex("^([\\w-\\.]+)@((\\[[0-9]{1,3}\\.[0-9]{1,3}\\.[0-9]{1,3}\\.)|(([\\w-]+\\.)+))([a-zA-Z]{2,4}|[0-9]{1,3})(\\]?)$");
+            Regex regex = new Regex("^([\\w-\\.]+)@((\\[[0-9]{1,3}\\.[0-9]{1,3}\\.[0-9]{1,3}\\.)|(([\\w-]+\\.)+))([a-zA-Z]{2,4}|[0-9]{1,3})(\\]?)$");
             return regex.IsMatch(email);
         }
 
@@ -24,7 +22,7 @@ namespace Microsoft.ZJVNET.CommonFunction.CommonUtil
             bool Result = true;
             try
             {
-                int d = System.Int32.Parse(strInt);
+                System.Int32.Parse(strInt);
             }
             catch
             {
@@ -38,7 +36,7 @@ namespace Microsoft.ZJVNET.CommonFunction.CommonUtil
             bool Result = true;
             try
             {
-                double d = System.Double.Parse(strFloat);
+                System.Double.Parse(strFloat);
             }
             catch
             {
@@ -74,57 +72,49 @@ namespace Microsoft.ZJVNET.CommonFunction.CommonUtil
 
         public static bool IsValidCert(string Cert)
         {
-            Regex regex;
-            regex = new Regex("^(\\d{15}|\\d{17}[\\dx])$");
+            Regex regex = new Regex("^(\\d{15}|\\d{17}[\\dx])$");
             return regex.IsMatch(Cert);
         }
 
         public static bool IsValidUserName(string UserName)
         {
-            Regex regex;
-            regex = new Regex("^[a-zA-Z][a-zA-Z0-9_]{5,27}$");
+            Regex regex = new Regex("^[a-zA-Z][a-zA-Z0-9_]{5,27}$");
             return regex.IsMatch(UserName);
         }
 
         public static bool IsValidEnPersonName(string EnPersonName)
         {
-            Regex regex;
-            regex = new Regex("^[a-zA-Z]{1,30}$");
+            Regex regex = new Regex("^[a-zA-Z]{1,30}$");
             return regex.IsMatch(EnPersonName);
         }
 
         public static bool IsValidPassWord(string PassWord)
         {
-            Regex regex;
-            regex = new Regex("^(\\w){6,20}$");
+            Regex regex = new Regex("^(\\w){6,20}$");
             return regex.IsMatch(PassWord);
         }
 
         public static bool IsValidTel(string Tel)
         {
-            Regex regex;
-            regex = new Regex("^[+]{0,1}(\\d){1,3}[ ]?([-]?((\\d)|[ ]))+$");
+            Regex regex = new Regex("^[+]{0,1}(\\d){1,3}[ ]?([-]?((\\d)|[ ]))+$");
             return regex.IsMatch(Tel);
         }
 
         public static bool IsValidMobil(string Mobil)
         {
-            Regex regex;
-            regex = new Regex("(^[0-9]{3,4}\\-[0-9]{3,8}$)|(^[0-9]{3,8}$)|(^\\([0-9]{3,4}\\)[0-9]{3,8}$)|(^0{0,1}13[0-9]{9}$)");
+            Regex regex = new Regex("(^[0-9]{3,4}\\-[0-9]{3,8}$)|(^[0-9]{3,8}$)|(^\\([0-9]{3,4}\\)[0-9]{3,8}$)|(^0{0,1}13[0-9]{9}$)");
             return regex.IsMatch(Mobil);
         }
 
         public static bool IsValidZip(string Zip)
         {
-            Regex regex;
-            regex = new Regex("^[1-9]{1}(\\d){5}$");
+            Regex regex = new Regex("^[1-9]{1}(\\d){5}$");
             return regex.IsMatch(Zip);
         }
 
         public static bool IsValidDate(string Date)
         {
-            Regex regex;
-            regex = new Regex("^[12]{1}(\\d){3}[-][01]?(\\d){1}[-][0123]?(\\d){1}$");
+            Regex regex = new Regex("^[12]{1}(\\d){3}[-][01]?(\\d){1}[-][0123]?(\\d){1}$");
             DateTime day;
             if (!regex.IsMatch(Date) || !DateTime.TryParseExact(Date, "yyyy-M-d", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out day))
                 return false;
@@ -137,15 +127,13 @@ namespace Microsoft.ZJVNET.CommonFunction.CommonUtil
 
         public static bool IsValidEnName(string EnName)
         {
-            Regex regex;
-            regex = new Regex("[a-zA-Z]");
+            Regex regex = new Regex("[a-zA-Z]");
             return regex.IsMatch(EnName);
         }
 
         public static bool IsValidUrl(string url)
         {
-            Regex regex;
-            regex = new Regex("http://([\\w-]+\\.)+[\\w-]+(/[\\w- ./?%&=]*)?");
+            Regex regex = new Regex("http://([\\w-]+\\.)+[\\w-]+(/[\\w- ./?%&=]*)?");
             return regex.IsMatch(url);
         }
 
