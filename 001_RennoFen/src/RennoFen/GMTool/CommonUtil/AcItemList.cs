@@ -232,8 +232,8 @@ namespace RennoFen.GMTool.CommonUtil
         /// </summary>
         private void searchItem(string keyword)
         {
-            DataView dgv = (DataView)itemGroups[-1].DataSource;
-            dgv.RowFilter = string.Format("namestring like '%{0}%'", escapeLikeValue(keyword));
+            DataView dv = (DataView)itemGroups[-1].DataSource;
+            dv.RowFilter = string.Format("namestring like '%{0}%'", escapeLikeValue(keyword));
         }
 
         /// <summary>

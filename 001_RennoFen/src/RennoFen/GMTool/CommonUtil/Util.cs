@@ -54,7 +54,7 @@ namespace RennoFen.GMTool.CommonUtil
                     try
                     {
                         configXML = new XmlDocument();
-                        configXML.Load(AppDir + "/config.xml");
+                        configXML.Load(AppDir + ConfigXMLURL);
                     }
                     catch (Exception e1)
                     {
