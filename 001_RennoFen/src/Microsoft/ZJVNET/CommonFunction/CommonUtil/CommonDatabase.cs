@@ -612,8 +612,8 @@ namespace Microsoft.ZJVNET.CommonFunction.CommonUtil
 
         private bool IsStringInArray(string str,params string[] strArray)
         {
-            foreach (string i in strArray)
-                if (i == str)
+            foreach (string item in strArray)
+                if (item == str)
                     return true;
 
             return false;
